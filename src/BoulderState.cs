@@ -1,0 +1,11 @@
+/// <summary>
+/// Phases of a boulder, in the order it moves through them.
+/// </summary>
+public enum BoulderState
+{
+    Wait,
+    RollIn,
+    Roll,
+    Rollout,
+    RollAway
+}
