@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using TMPro;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.Analytics;
 using System.Collections.Generic;
 using System;

@@ -1,4 +1,3 @@
-using torderia.utils.math;
 using System;
 using UnityEngine;
 

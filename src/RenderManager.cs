@@ -1,4 +1,3 @@
-using torderia.game.render;
 using UnityEngine;
 
 /// <summary>

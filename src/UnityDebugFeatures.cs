@@ -1,9 +1,3 @@
-using torderia;
-using torderia.Atlases;
-using torderia.utils.debug.unity;
-using torderia.utils.platforms;
-using torderia.utils.platforms.languages;
-using torderia.utils.unity;
 using UnityEngine;
 
 /// <summary>
