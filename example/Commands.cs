@@ -43,7 +43,11 @@ public static class Commands
         }
         else if (words.Length == 2 && words[0] == "click")
         {
-            return scene.Click(words[1]);
+            if (!scene.Click(words[1]))
+            {
+                return false;
+            }
+            Host.Frame(Step);
         }
         else if (words.Length == 4 && words[0] == "mouse")
         {
