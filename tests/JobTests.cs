@@ -271,6 +271,7 @@ public class JobTests : GameTest
         Assert.Contains("Tiles1024/boulder", textures);
         GL.Quad player = GL.Quads.First(quad => quad.Texture.name == "Tiles1024/player");
         Assert.Equal((float)PlayerAnimation.Running / 7, player.TexCoords[0].y, 4);
+        Assert.Equal((Player.position.x - Renderer.scrollX + 3) / (8 * 16 / 9f), player.Vertices[0].x, 3);
     }
 
     [Fact]
