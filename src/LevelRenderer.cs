@@ -39,7 +39,6 @@ public class LevelRenderer : MonoBehaviour
 
         left = scrollX - ViewBehind;
         unitsWide = UnitsHigh * Screen.width / Screen.height;
-        Rect whole = new Rect(0, 0, 1, 1);
         for (int x = (int)Math.Floor(left); x < left + unitsWide; x++)
         {
             // The background first, so that the planes and the items are drawn over it.
@@ -51,7 +50,7 @@ public class LevelRenderer : MonoBehaviour
             LevelElementReference item = level.GetElementReference(Niveau.Item, x);
             if (item != null)
             {
-                draw(item.Element.name, whole, x, item.ItemY + PlayerFrameToLevelY, 1, 1);
+                draw(item.Element.name, new Rect(0, 0, 1, 1), x, item.ItemY + PlayerFrameToLevelY, 1, 1);
             }
         }
 
@@ -59,7 +58,7 @@ public class LevelRenderer : MonoBehaviour
         float playerHeight = playerAnimation == PlayerAnimation.Sliding ? 1.0f : 2.0f;
         draw("player", new Rect(0, (float)playerAnimation / animations, 1, 1.0f / animations),
             playerPosition.x, (int)Niveau.Floor + playerPosition.y - playerHeight, 1, playerHeight);
-        draw("boulder", whole, boulderPosition.x - 2.0f, (int)Niveau.Floor - 2.0f, 2, 2);
+        draw("boulder", new Rect(0, 0, 1, 1), boulderPosition.x - 2.0f, (int)Niveau.Floor - 2.0f, 2, 2);
 
         GL.PopMatrix();
     }

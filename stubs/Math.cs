@@ -49,11 +49,6 @@ namespace UnityEngine
         {
             return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         }
-
-        public static Vector3 operator *(Vector3 a, float d)
-        {
-            return new Vector3(a.x * d, a.y * d, a.z * d);
-        }
     }
 
     public struct Rect
@@ -73,8 +68,6 @@ namespace UnityEngine
 
         public float xMin { get { return Math.Min(x, x + width); } }
         public float yMin { get { return Math.Min(y, y + height); } }
-        public float xMax { get { return Math.Max(x, x + width); } }
-        public float yMax { get { return Math.Max(y, y + height); } }
     }
 
     public struct Color
