@@ -847,6 +847,13 @@ public class GameGuiManager : MonoBehaviour
 		float deathOverlayAbsWidth = Mathf.Min(deathOverlayRelWidth * aspect, 0.2f);
 		deathOverlayRelWidth = deathOverlayAbsWidth / aspect;
 
+		// Keeps the artifact images and the crystal texts over them square for the new aspect, as
+		// Awake lays them out.
+		float width_height_coeff = aspect * (levelStartScreen.SizeRelParent.x / levelStartScreen.SizeRelParent.y);
+		levelStartArtifact.SizeRelParent.y = levelStartCrystalsText.SizeRelParent.y = levelStartArtifact.SizeRelParent.x * width_height_coeff;
+		width_height_coeff = aspect * (levelGoalScreen.SizeRelParent.x / levelGoalScreen.SizeRelParent.y);
+		levelGoalArtifact.SizeRelParent.y = levelGoalCrystalsText.SizeRelParent.y = levelGoalArtifact.SizeRelParent.x * width_height_coeff;
+
 		// Lets the page recompute element layout for the new screen size after aspect has been
 		// updated.
 		page.OnScreenResolutionChanged();
