@@ -850,9 +850,11 @@ public class GameGuiManager : MonoBehaviour
 		// Keeps the artifact images and the crystal texts over them square for the new aspect, as
 		// Awake lays them out.
 		float width_height_coeff = aspect * (levelStartScreen.SizeRelParent.x / levelStartScreen.SizeRelParent.y);
-		levelStartArtifact.SizeRelParent.y = levelStartCrystalsText.SizeRelParent.y = levelStartArtifact.SizeRelParent.x * width_height_coeff;
+		levelStartArtifact.SizeRelParent.y = levelStartArtifact.SizeRelParent.x * width_height_coeff;
+		levelStartCrystalsText.SizeRelParent.y = levelStartCrystalsText.SizeRelParent.x * width_height_coeff;
 		width_height_coeff = aspect * (levelGoalScreen.SizeRelParent.x / levelGoalScreen.SizeRelParent.y);
-		levelGoalArtifact.SizeRelParent.y = levelGoalCrystalsText.SizeRelParent.y = levelGoalArtifact.SizeRelParent.x * width_height_coeff;
+		levelGoalArtifact.SizeRelParent.y = levelGoalArtifact.SizeRelParent.x * width_height_coeff;
+		levelGoalCrystalsText.SizeRelParent.y = levelGoalCrystalsText.SizeRelParent.x * width_height_coeff;
 
 		// Lets the page recompute element layout for the new screen size after aspect has been
 		// updated.
