@@ -94,7 +94,7 @@ public class GameController : MonoBehaviour
 
         // The Music channel reuses the AudioSource already on the object; the other channels are
         // added at runtime.
-        audioChannels[0] = gameObject.GetComponent<AudioSource>();
+        audioChannels[(int)AudioChannel.Music] = gameObject.GetComponent<AudioSource>();
 
         for (int i = 1; i < (int)AudioChannel.Count; ++i)
         {
@@ -292,7 +292,7 @@ public class GameController : MonoBehaviour
             levelSuccessBox.SetActive(false);
         }
 
-        base.StartCoroutine(ShowOutroGui());
+        StartCoroutine(ShowOutroGui());
         playOnChannel(AudioChannel.Music, outroMusic, false, AudioEffect.None);
     }
 
@@ -323,7 +323,7 @@ public class GameController : MonoBehaviour
 		playOnChannel(AudioChannel.Music, levelSelectionMusic, true, AudioEffect.None);
         // Music always starts 3.7 s into the clip; the set has no effect when sound is off and
         // nothing is playing.
-        audioChannels[0].time = 3.7f;
+        audioChannels[(int)AudioChannel.Music].time = 3.7f;
 	}
 
     public void PlayLevelMusic()
@@ -348,7 +348,7 @@ public class GameController : MonoBehaviour
 		player.Reset(true);
         player.Startup();
 		boulder.Reset();
-		boulder.RollIn(2.0f);
+		boulder.RollIn(CountdownDuration);
 		countdownText.SetActive(true);
 		gui.SetLevelCountdown(1.0f);
         newGui.SetCountdown(1.0f);
@@ -360,9 +360,8 @@ public class GameController : MonoBehaviour
 
 		playOnChannel(AudioChannel.RumbleRock, rumbleRockSound, true, AudioEffect.FadeIn);
 
-		// countdown is set directly to 2.0 and matches the 2.0 s roll-in, so the boulder reaches
-		// the player as play starts.
-		countdown = 2.0f;
+		// The countdown matches the roll-in, so the boulder reaches the player as play starts.
+		countdown = CountdownDuration;
 
 		numCrystalsCollected = 0;
 	}
@@ -408,7 +407,7 @@ public class GameController : MonoBehaviour
 
         var wasFinalLevel = levelLogic.LevelId == LevelLogic.LevelCount;
 
-        base.StartCoroutine(ShowLevelGoalGuiIn(1.7f, crystalProgressImproved, levelUnlocked, wasFinalLevel));
+        StartCoroutine(ShowLevelGoalGuiIn(1.7f, crystalProgressImproved, levelUnlocked, wasFinalLevel));
         playOnChannel(AudioChannel.Music, winMusic, false, AudioEffect.None);
     }
 
@@ -420,7 +419,7 @@ public class GameController : MonoBehaviour
 		boulder.RollAway();
         var wasFinalLevel = levelLogic.LevelId == LevelLogic.LevelCount;
 
-        base.StartCoroutine(ShowLevelDeathGuiIn(1.7f, type, wasFinalLevel));
+        StartCoroutine(ShowLevelDeathGuiIn(1.7f, type, wasFinalLevel));
     }
 
     void player_OnLastValidProgress(object sender, EventArgs e)
