@@ -207,23 +207,23 @@ public class PlayerLogic : MonoBehaviour
 		Vector3[] corners = check.Element.collisionCorners;
 		if (corners != null)
         {
-			Vector3 vector = new Vector3(x - check.StartX, y - check.StartY);
-			Vector3 cross;
+			Vector3 point = new Vector3(x - check.StartX, y - check.StartY);
+			Vector3 edge;
 
 			for (int i = 0; i < corners.Length - 1; i++)
             {
-				cross = corners[i + 1] - corners[i];
+				edge = corners[i + 1] - corners[i];
 				// A positive cross product puts the point outside that edge; the corners must wind
 				// so the inside is always on the same side.
-				if (Vector3.Cross(cross, vector - corners[i]).z > 0)
+				if (Vector3.Cross(edge, point - corners[i]).z > 0)
                 {
 					return null;
 				}
 			}
 
 			// The closing edge from the last corner back to the first.
-			cross = corners[0] - corners[corners.Length - 1];
-			if (Vector3.Cross(cross, vector - corners[corners.Length - 1]).z > 0)
+			edge = corners[0] - corners[corners.Length - 1];
+			if (Vector3.Cross(edge, point - corners[corners.Length - 1]).z > 0)
             {
 				return null;
 			}
@@ -244,20 +244,20 @@ public class PlayerLogic : MonoBehaviour
 		Vector3[] corners = check.Element.collisionCorners;
 		if (corners != null)
         {
-			Vector3 vector = new Vector3(x - check.StartX, y - check.ItemY);
-			Vector3 cross;
+			Vector3 point = new Vector3(x - check.StartX, y - check.ItemY);
+			Vector3 edge;
 
 			for (int i = 0; i < corners.Length - 1; i++)
             {
-				cross = corners[i + 1] - corners[i];
-				if (Vector3.Cross(cross, vector - corners[i]).z > 0)
+				edge = corners[i + 1] - corners[i];
+				if (Vector3.Cross(edge, point - corners[i]).z > 0)
                 {
 					return null;
 				}
 			}
 
-			cross = corners[0] - corners[corners.Length - 1];
-			if (Vector3.Cross(cross, vector - corners[corners.Length - 1]).z > 0)
+			edge = corners[0] - corners[corners.Length - 1];
+			if (Vector3.Cross(edge, point - corners[corners.Length - 1]).z > 0)
             {
 				return null;
 			}
@@ -366,35 +366,35 @@ public class PlayerLogic : MonoBehaviour
 
         if (state != PlayerState.Dead)
         {
-            // Plane 6 is Floor; if the cell under the player gives no footing, the cell half a
-            // unit ahead is also tried so gaps are not hit too soon.
-            LevelElementReference floor = getCollidingElement(position.x, 6);
+            // If the cell under the player gives no footing, the cell half a unit ahead is also
+            // tried so gaps are not hit too soon.
+            LevelElementReference floor = getCollidingElement(position.x, (int)Niveau.Floor);
 		    if (floor == null || !floor.Element.isCarrying || floor.Element.isKilling)
             {
-			    floor = getCollidingElement(position.x + 0.5f, 6);
+			    floor = getCollidingElement(position.x + 0.5f, (int)Niveau.Floor);
 		    }
 
-		    LevelElementReference lowObstacle = getCollidingElement(position.x + 0.2f, 5);
-		    LevelElementReference highObstacle = getCollidingElement(position.x + 0.2f, 4);
+		    LevelElementReference lowObstacle = getCollidingElement(position.x + 0.2f, (int)Niveau.FloorObstacle);
+		    LevelElementReference highObstacle = getCollidingElement(position.x + 0.2f, (int)Niveau.CeilingObstacle0);
 
-		    LevelElementReference itemFloor = null;
+		    LevelElementReference item = null;
 
 		    float itemTestHeight = state == PlayerState.Sliding ? 0.75f : 1.1f;
 		    // Samples item hits from 0.7 ahead back past this frame's step, in 0.1 steps, so fast
 		    // frames do not skip items; the same item can be reported more than once.
-		    for (float xTest = 0.7f; xTest > -Time.deltaTime * speed; xTest -= JumpTimingToleranceSec)
+		    for (float xTest = 0.7f; xTest > -Time.deltaTime * speed; xTest -= 0.1f)
             {
 			    for (float yTest = 0.0f; yTest < itemTestHeight; yTest += 0.2f)
                 {
-				    itemFloor = getCollidingItemElement(position.x + xTest, position.y + 2f - yTest);
-                    if(itemFloor != null && OnItemCollected != null)
-                        OnItemCollected(this, itemFloor);
+				    item = getCollidingItemElement(position.x + xTest, position.y + 2f - yTest);
+                    if(item != null && OnItemCollected != null)
+                        OnItemCollected(this, item);
 			    }
 			    
 			    // Also tests the lowest point of the body, which the 0.2 loop above may skip.
-			    itemFloor = getCollidingItemElement(position.x + xTest, position.y + 2f - itemTestHeight);
-                if(itemFloor != null && OnItemCollected != null)
-                    OnItemCollected(this, itemFloor);
+			    item = getCollidingItemElement(position.x + xTest, position.y + 2f - itemTestHeight);
+                if(item != null && OnItemCollected != null)
+                    OnItemCollected(this, item);
 		    }
 
 		    if (floor != null && floor.Element.isKilling && !goalReached && !invincible) 
