@@ -37,8 +37,8 @@ public class NewGUI : MonoBehaviour
     public AudioSource soundMusic;
     public GameObject[] soundIcons;
     public GameObject settingsPanel;
-    private GameController saveCallback;
-    private float getSecond = 1f;
+    private GameController gameController;
+    private float timeToNextSecond = 1f;
     private TimeSpan timer;
 
 
@@ -56,7 +56,7 @@ public class NewGUI : MonoBehaviour
 
     public void RegisterCallback(GameController callback)
     {
-        saveCallback = callback;
+        gameController = callback;
     }
 
     public void ShowLevelSelection()
@@ -111,7 +111,7 @@ public class NewGUI : MonoBehaviour
 
     public void HideOutroText()
     {
-        saveCallback.HideOutro();
+        gameController.HideOutro();
     }
 
     public void SetStartImage(int collectedCrystals, int totalCrystals)
@@ -200,7 +200,7 @@ public class NewGUI : MonoBehaviour
             soundIcons[1].SetActive(false);
             soundMusic.volume = 1;
             // Only turning sound back on restarts the level music.
-            saveCallback.PlayLevelMusic();
+            gameController.PlayLevelMusic();
         }
     }
     public void ToggleTimer()
@@ -233,14 +233,14 @@ public class NewGUI : MonoBehaviour
     }
 
     void Update () {
-        getSecond -= Time.deltaTime;
+        timeToNextSecond -= Time.deltaTime;
         // Counts whole seconds only; leftover frame time past zero is dropped, so the timer slowly
         // falls behind real time.
-        if(getSecond <= 0)
+        if(timeToNextSecond <= 0)
         {
             timer = timer.Add(TimeSpan.FromSeconds(1));
             timerText.text = timer.ToString();
-            getSecond = 1f;
+            timeToNextSecond = 1f;
         }
 	}
 }
