@@ -83,7 +83,7 @@ public class GameGuiManager : MonoBehaviour
 	GuiElement menuButtonWin;
 
 	ScalableTextureGuiContent fullScreenBorder;
-	ScalableTextureGuiContent windowSreenBorder;
+	ScalableTextureGuiContent windowScreenBorder;
 
 	int levelCollectedCrystals;
 	int levelTotalCrystals;
@@ -867,17 +867,17 @@ public class GameGuiManager : MonoBehaviour
 		{
 			// UserData must hold an int level ID, otherwise the unboxing cast throws.
 			int levelID = (int)element.UserData;
-			int clcs = PlayerData.GetCollectedCrystalsForLevel(levelID);
-			int tcs = PlayerData.GetTotalCrystalsForLevel(levelID);
+			int collected = PlayerData.GetCollectedCrystalsForLevel(levelID);
+			int total = PlayerData.GetTotalCrystalsForLevel(levelID);
 			// Levels with no crystals keep their previous text.
-			if (tcs > 0)
+			if (total > 0)
 			{
 				(element.Content as TextGuiContent).Text =
 					Localisation.GetLocaText("level/finalCrystals",
-					new Placeholder() { Name = "%collected%", Value = clcs.ToString() },
-					new Placeholder() { Name = "%total%", Value = tcs.ToString() });
+					new Placeholder() { Name = "%collected%", Value = collected.ToString() },
+					new Placeholder() { Name = "%total%", Value = total.ToString() });
 				(element.Content as TextGuiContent).Color =
-					clcs == tcs ? new Color(0.9f, 0.9f, 0.6f) : new Color(1, 1, 1);
+					collected == total ? new Color(0.9f, 0.9f, 0.6f) : new Color(1, 1, 1);
 			}
 		}
 	}
@@ -1094,13 +1094,13 @@ public class GameGuiManager : MonoBehaviour
 	{
 		if (OnLevelSelected != null)
 		{
-			int roomID = (int)sender.UserData;
+			int selectedLevelID = (int)sender.UserData;
 			// The level is only accepted when it is at or below the player's unlocked level,
 			// unless doNotLockLevels is set; levelID changes only when the level is accepted.
-			if (doNotLockLevels || roomID <= PlayerData.PlayerLevel)
+			if (doNotLockLevels || selectedLevelID <= PlayerData.PlayerLevel)
 			{
-				levelID = roomID;
-				OnLevelSelected(roomID);
+				levelID = selectedLevelID;
+				OnLevelSelected(selectedLevelID);
 			}
 		}
 	}
