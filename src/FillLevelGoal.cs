@@ -24,7 +24,7 @@ public class FillLevelGoal : MonoBehaviour {
         }
         crystalText.text = Localisation.GetLocaText("level/finalCrystals", new Placeholder { Name = "%collected%", Value = collectedCrystals.ToString() }, new Placeholder { Name = "%total%", Value = totalCrystals.ToString() });
         // Tints the crystal line gold only when every crystal in the level is counted.
-        crystalText.color = collectedCrystals == totalCrystals ? new Color(0.9f, 0.9f, 0.6f) : new Color(1,1,1);
+        crystalText.color = collectedCrystals == totalCrystals ? new Color(0.9f, 0.9f, 0.6f) : Color.white;
         artifact.sprite = artifactSprite;
         var artifactDesc = Localisation.GetLocaText("artifact/" + levelID);
             if (showLevelUnlock) {

@@ -337,7 +337,7 @@ public class GameGuiManager : MonoBehaviour
 					Alignments = GuiTextAlignments.Middle,
 					Text = "3",
 					TextSize = 0.4f,
-					Color = new Color(1f, 1f, 1f),
+					Color = Color.white,
 				},
 			};
 		}
@@ -724,7 +724,7 @@ public class GameGuiManager : MonoBehaviour
 				Alignments = GuiTextAlignments.Middle,
 				Text = Localisation.GetLocaText("game/gameOver2"),
 				TextSize = 0.08f,
-				Color = new Color(1f, 1f, 1f),
+				Color = Color.white,
 			},
 		};
 		outroText.OnClicked += gameend_OnClicked;
@@ -877,7 +877,7 @@ public class GameGuiManager : MonoBehaviour
 					new Placeholder() { Name = "%collected%", Value = collected.ToString() },
 					new Placeholder() { Name = "%total%", Value = total.ToString() });
 				(element.Content as TextGuiContent).Color =
-					collected == total ? new Color(0.9f, 0.9f, 0.6f) : new Color(1, 1, 1);
+					collected == total ? new Color(0.9f, 0.9f, 0.6f) : Color.white;
 			}
 		}
 	}
@@ -991,7 +991,7 @@ public class GameGuiManager : MonoBehaviour
 			new Placeholder() { Name = "%collected%", Value = levelCollectedCrystals.ToString() },
 			new Placeholder() { Name = "%total%", Value = levelTotalCrystals.ToString() });
 		(levelGoalCrystalsText.Content as TextGuiContent).Color =
-			levelCollectedCrystals == levelTotalCrystals ? new Color(0.9f, 0.9f, 0.6f) : new Color(1, 1, 1);
+			levelCollectedCrystals == levelTotalCrystals ? new Color(0.9f, 0.9f, 0.6f) : Color.white;
 		
 		levelGoalScreen.Content = fullScreenBorder;
 		(levelGoalArtifact.Content as TextureGuiContent).Texture = Resources.Load("Artifacts" + ResolutionManager.ArtifactResolution + "/" + levelID) as Texture2D;
