@@ -52,8 +52,7 @@ public class BoulderLogic : MonoBehaviour
 
                 // The scroll only follows the boulder forward; it is never pulled back while the
                 // boulder is behind it.
-                float scrollTarget = levelRenderer.scrollX - levelRenderer.boulderPosition.x;
-                if (scrollTarget <= 0)
+                if (levelRenderer.scrollX <= levelRenderer.boulderPosition.x)
                 {
                     levelRenderer.scrollX = levelRenderer.boulderPosition.x;
                 }
