@@ -694,8 +694,6 @@ public class GameGuiManager : MonoBehaviour
 			levelGoalScreen.AddChild(winButtonText);
 		}
 
-		width_height_coeff = aspect * (levelGoalScreen.SizeRelParent.x / levelGoalScreen.SizeRelParent.y);
-
 		// outro
 
 		outroScreen = new GuiElement()
